@@ -1,0 +1,7 @@
+public enum eLangMsg
+{
+	Japanese = 0,
+	English,
+	Chinese,
+	MaxLang
+};
