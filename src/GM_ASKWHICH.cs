@@ -20,8 +20,8 @@ public class GM_ASKWHICH : GameMode
 		// BLINKTIME 250 ms: visible for three quarters of each second, hidden for the first 250
 		// ms.
 		int time = (int)(Time.time * 1000.0f);
-		if( time / BLINKTIME % 4 != 0 ){ foreach( Sprite obj in OwnerList ){ if( obj.Info.Enabled == true && obj.Info.ButtonStat == eBUTTONSTAT.BS_NORM ) obj.Info.Visible = true; } }
-		else							{ foreach( Sprite obj in OwnerList ){ if( obj.Info.ButtonStat == eBUTTONSTAT.BS_NORM ) obj.Info.Visible = false; } }
+		if( time / BLINKTIME % 4 != 0 ){ foreach( Sprite obj in OwnerList ){ if( obj.Info.Enabled == true && obj.Info.ButtonStat == eButtonState.NORMAL ) obj.Info.Visible = true; } }
+		else							{ foreach( Sprite obj in OwnerList ){ if( obj.Info.ButtonStat == eButtonState.NORMAL ) obj.Info.Visible = false; } }
 	}
 	
 	/// <summary>

@@ -2157,7 +2157,7 @@ public class GM_GAMEBOARD : GameMode
 				for(int j=0;j<2;j++) {
 					getSpr("Star"+(i+1)+"_"+(j+1)).Info.Visible = false;
 				}
-				for(int j=0;j<System.Math.Min(((PlayerInfo)GI.entryInfo[i]).Left,2);j++) {
+				for(int j=0;j<System.Math.Min((int)((PlayerInfo)GI.entryInfo[i]).Left,2);j++) {
 					getSpr("Star"+(i+1)+"_"+(j+1)).Info.Visible = true;
 				}
 				getSpr("ScorePanel"+(i+1)).updateChildPosition();

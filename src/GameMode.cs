@@ -139,6 +139,16 @@ public class GameMode {
 		arrayFunc.Add(func);
 	}
 	
+	public bool isTrigExist(GameMode.trig func)
+	{
+		foreach (ArrayList arrayFunc in trigTable.Values) {
+			if (arrayFunc.Contains(func)) {
+				return true;
+			}
+		}
+		return false;
+	}
+	
 	public void RegistCtrl(Ctrl ctrl) {
 		ctrl.setSpr(gameMgr.SM.spr);
 		ctrl.setSM(gameMgr.SM);

@@ -32,7 +32,7 @@ public class TextDraw {
 		// Segments are drawn in parse order. A line-break segment ends the current horizontal
 		// group and opens a new one, with flexible space on both sides so each row is centred.
 		foreach( MessageText o in msgs ) {
-			if ( ( o.attr & (byte)eTMCBINFO.MTEXT_CHANGE_LINE ) == (int)eTMCBINFO.MTEXT_CHANGE_LINE ) {
+			if ( ( o.attr & (byte)eTEXTATTRIBUTE.TA_LINEFEED ) == (int)eTEXTATTRIBUTE.TA_LINEFEED ) {
 
 				// 改行
 				GUILayout.FlexibleSpace();		
@@ -46,7 +46,7 @@ public class TextDraw {
 				// フォントの色、透過度の設定
 				byte	fs	;
 				GUI.color = new Color( o.color.r , o.color.g , o.color.b , o.color.a );
-				fs = (byte)((o.attr & (byte)eTMCBINFO.MTEXT_FONT_SIZE)>>3);
+				fs = (byte)((o.attr & (byte)eTEXTATTRIBUTE.TAMASK_SIZE)>>3);
 				GUI.skin.font = font[(int)sz];
 				GUILayout.Label( o.letter );
 			}
@@ -123,27 +123,27 @@ public class TextDraw {
 					byte temp;
 					switch(cmdtype) {
 					case eMLCommand.MLCMD_LF:	// 改行
-						temp = (byte)~(byte)eTMCBINFO.MTEXT_ML_INFO;
+						temp = unchecked((byte)~(byte)(eTEXTATTRIBUTE.TAMASK_FEED | eTEXTATTRIBUTE.TAMASK_STYLE));
 						m.attr &= temp;
-						m.attr |= (byte)eTMCBINFO.MTEXT_CHANGE_LINE;// 改行要求
+						m.attr |= (byte)eTEXTATTRIBUTE.TA_LINEFEED;// 改行要求
 						break;
 					case eMLCommand.MLCMD_FONT:
 						m.color = col;
 						// Clear the size field before or-ing in the new size so old bits cannot
 						// mix in. For example, size 2 stores 2<<3 = 16.
-						temp = (byte)~(byte)eTMCBINFO.MTEXT_FONT_SIZE;
+						temp = unchecked((byte)~(byte)eTEXTATTRIBUTE.TAMASK_SIZE);
 						m.attr &= temp;		// フォントサイズをクリア
 						m.attr |= (byte)(size<<3);
 						break;
 					case eMLCommand.MLCMD_BOLD:
-						temp = (byte)~(byte)eTMCBINFO.MTEXT_FONT_ATTR;
+						temp = unchecked((byte)~(byte)eTEXTATTRIBUTE.TAMASK_STYLE);
 						m.attr &= temp;		// フォントの属性をクリア
-						m.attr |= (byte)eTMCBINFO.MTEXT_FONT_BOLD;
+						m.attr |= (byte)eTEXTATTRIBUTE.TA_BOLD;
 						break;
 					case eMLCommand.MLCMD_ITALIC:
-						temp = (byte)~(byte)eTMCBINFO.MTEXT_FONT_ATTR;
+						temp = unchecked((byte)~(byte)eTEXTATTRIBUTE.TAMASK_STYLE);
 						m.attr &= temp;		// フォントの属性をクリア
-						m.attr |= (byte)eTMCBINFO.MTEXT_FONT_ITALIC;
+						m.attr |= (byte)eTEXTATTRIBUTE.TA_ITALIC;
 						break;
 					default:
 						break;

@@ -1,0 +1,49 @@
+// Stand-in for the Unity engine: the immediate-mode GUI draws nothing. GUILayout.Label records each text drawn in
+// the current frame, with the layout area it was drawn in, so that the host program can show it.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class GUI
+	{
+		public static Color color = Color.white;
+		public static GUISkin skin = new GUISkin();
+		public static void BeginGroup(Rect position) { }
+		public static void EndGroup() { }
+		public static void DrawTexture(Rect position, Texture image) { }
+		public static void Box(Rect position, string text) { }
+	}
+
+	public static class GUILayout
+	{
+		public struct DrawnText { public string text; public Rect area; }
+
+		private static readonly Stack<Rect> areas = new Stack<Rect>();
+		private static List<DrawnText> drawn = new List<DrawnText>(), last = new List<DrawnText>();
+
+		// The texts of the last finished OnGUI pass.
+		public static IList<DrawnText> Drawn { get { return last.AsReadOnly(); } }
+
+		internal static void BeginFrame()
+		{
+			last = drawn;
+			drawn = new List<DrawnText>();
+			areas.Clear();
+		}
+
+		// Texts of the frame under way (the last whole one once Engine.Frame has returned).
+		public static IList<DrawnText> Current { get { return drawn.AsReadOnly(); } }
+
+		public static void BeginArea(Rect screenRect) { areas.Push(screenRect); }
+		public static void EndArea() { if (areas.Count > 0) areas.Pop(); }
+		public static void BeginHorizontal() { }
+		public static void EndHorizontal() { }
+		public static void FlexibleSpace() { }
+
+		public static void Label(string text)
+		{
+			Rect area = areas.Count > 0 ? areas.Peek() : new Rect(0f, 0f, Screen.width, Screen.height);
+			drawn.Add(new DrawnText { text = text, area = area });
+		}
+	}
+}
