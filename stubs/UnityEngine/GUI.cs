@@ -19,20 +19,16 @@ namespace UnityEngine
 		public struct DrawnText { public string text; public Rect area; }
 
 		private static readonly Stack<Rect> areas = new Stack<Rect>();
-		private static List<DrawnText> drawn = new List<DrawnText>(), last = new List<DrawnText>();
+		private static readonly List<DrawnText> drawn = new List<DrawnText>();
 
-		// The texts of the last finished OnGUI pass.
-		public static IList<DrawnText> Drawn { get { return last.AsReadOnly(); } }
+		// The texts of the latest OnGUI pass: once Engine.Frame has returned, those of that frame.
+		public static IList<DrawnText> Drawn { get { return drawn.AsReadOnly(); } }
 
 		internal static void BeginFrame()
 		{
-			last = drawn;
-			drawn = new List<DrawnText>();
+			drawn.Clear();
 			areas.Clear();
 		}
-
-		// Texts of the frame under way (the last whole one once Engine.Frame has returned).
-		public static IList<DrawnText> Current { get { return drawn.AsReadOnly(); } }
 
 		public static void BeginArea(Rect screenRect) { areas.Push(screenRect); }
 		public static void EndArea() { if (areas.Count > 0) areas.Pop(); }
