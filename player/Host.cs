@@ -43,10 +43,12 @@ public class Host
 		Input.SetMouse(x * Game.rateW, Screen.height - y * Game.rateH);
 	}
 
+	// The pointer comes to the sprite in one frame, presses in the next and releases in the one after.
 	public void Click(string name)
 	{
 		Sprite s = Need(name);
 		MoveTo(s, 0, 0);
+		Engine.Frame();
 		Input.SetButton(0, true);
 		Engine.Frame();
 		Input.SetButton(0, false);
@@ -58,6 +60,7 @@ public class Host
 	{
 		Sprite s = Need(name);
 		MoveTo(s, 0, 0);
+		Engine.Frame();
 		Input.SetButton(0, true);
 		Engine.Frame();
 		Vector3 start = Input.mousePosition;
