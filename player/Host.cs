@@ -49,6 +49,9 @@ public class Host
 		Sprite s = Need(name);
 		MoveTo(s, 0, 0);
 		Engine.Frame();
+		// A blinking button is pressed once it shows (a second at the most).
+		for (int i = 0; i < 60 && !s.isActive(); i++) Engine.Frame();
+		MoveTo(s, 0, 0);
 		Input.SetButton(0, true);
 		Engine.Frame();
 		Input.SetButton(0, false);
@@ -89,7 +92,8 @@ public class Host
 		return s;
 	}
 
-	// The texts of the last frame that fall on the screen, the segments of one area joined.
+	// The texts of the last frame that fall on the screen, each with the corner of its area; the segments of one area
+	// joined.
 	public List<string> Texts()
 	{
 		List<string> ret = new List<string>();
@@ -99,7 +103,7 @@ public class Host
 		{
 			if (!t.area.Overlaps(screen) || string.IsNullOrEmpty(t.text)) continue;
 			if (ret.Count > 0 && t.area.Equals(prev)) ret[ret.Count - 1] += t.text;
-			else ret.Add(t.text);
+			else ret.Add(string.Format("[{0},{1}] {2}", t.area.x, t.area.y, t.text));
 			prev = t.area;
 		}
 		return ret;

@@ -141,7 +141,7 @@ public class GM_GAMEBOARD : GameMode
         getSpr("Btn_Title").Info.Visible = false;
 	    // Score panel sprite cells are zero-based, while player IDs begin at 1.
 	    for(int i=0;i<GI.entryInfo.Count;i++) {
-		    evalPlayerAsset(i+1);
+		    evalPlayerAsset(((PlayerInfo)GI.entryInfo[i]).ID);
 		    getSpr("ScorePanel"+(i+1)).Info.Cell = ((PlayerInfo)GI.entryInfo[i]).ID-1;
 	    }
 

@@ -37,6 +37,35 @@ public abstract class GameTest : IDisposable
 		Assert.IsType<GM_TITLEMENU>(Mode);
 	}
 
+	// Runs frames until the condition holds (or fails after the given game time).
+	protected void WaitFor(Func<bool> cond, float seconds = 10f)
+	{
+		for (int n = (int)(seconds / Engine.Step); n > 0 && !cond(); n--) Engine.Frame();
+		Assert.True(cond(), "condition not reached in " + seconds + " s");
+	}
+
+	// Free game with these characters (1-4 are unlocked); the first one picked is the human.
+	protected void StartFreeGame(params int[] ids)
+	{
+		ToTitle();
+		H.Click("FreeGame");
+		foreach (int id in ids)
+		{
+			for (int i = 0; i < 8 && H.Find("SEL_MAIN").Texture.name != "CharaSel" + id.ToString("D2"); i++) H.Click("Btn_L");
+			H.Click("Btn_SEL");
+		}
+		H.Click("Btn_Start");
+		Assert.IsType<GM_GAMEBOARD>(Mode);
+	}
+
+	protected PlayerInfo Entrant(int i) { return (PlayerInfo)G.gi.entryInfo[i]; }
+	protected AreaInfo Area(int id) { return (AreaInfo)G.gi.areaInfo[id]; }
+	protected int CellOf(PlayerInfo p) { return G.Cell[p.X + p.Y * 16]; }
+	protected bool HumanMayRoll()
+	{
+		return Mode is GM_GAMEBOARD && G.gi.stat == eGameStatus.WaitCommand && Entrant(G.gi.nowTurn % 4).User == 0 && H.Find("DiceBtn").isActive();
+	}
+
 	public void Dispose()
 	{
 		Directory.Delete(Path.GetDirectoryName(Data), true);

@@ -26,7 +26,7 @@ public class StartupTests : GameTest
 	{
 		ToTitle();
 		H.Click("Exit");
-		Assert.Contains("ゲームを終了します。", H.Texts());
+		Assert.Contains(H.Texts(), t => t.EndsWith("ゲームを終了します。"));
 		Assert.Equal(new[] { "Btn_OK" }, H.Buttons());
 		Assert.False(H.Ended);
 		H.Click("Btn_OK");
