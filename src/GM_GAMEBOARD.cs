@@ -302,7 +302,7 @@ public class GM_GAMEBOARD : GameMode
 						ArrayList l = new ArrayList();
 						foreach(AreaInfo a in GI.areaInfo) {
 							if(a.NowVelue() < p.MPower && a.Owner == p.ID) {
-								l.Add(a.ID);
+								l.Add((int)a.ID);
 							}
 						}
 						if(l.Count>0) {
@@ -779,6 +779,7 @@ public class GM_GAMEBOARD : GameMode
 				    }
 			    }else{
 				    ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(p.ReservedDice);
+				    p.ReservedDice = -1;
 			    }
 			    // チートして振る場合
 			    if(chaetDice>0) {

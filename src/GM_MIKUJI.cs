@@ -14,6 +14,7 @@ public class GM_MIKUJI : GameMode {
 		getSpr("Tutu").OnLButtonUp = TutuOnLButtonUp;
 		getSpr("Tutu").updateChildPosition();
 		_Start = Time.time;
+		bAuto = false;
 	}
 	public override void OnUpdate() {
 		float ev = Time.time;

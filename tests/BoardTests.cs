@@ -126,6 +126,7 @@ public class BoardTurnTests : GameTest
 		foreach (AreaInfo a in G.gi.areaInfo) if (a.Landatr == Area(1).Landatr) a.Owner = 2;
 		Human.X = 13; Human.Y = 1;	// back on 40
 		Human.MPower = 1500 - 135;
+		Human.ReservedDice = 3;
 		int before = Entrant(2).MPower;
 		Roll();
 		WaitFor(() => G.gi.nowTurn == 5);

@@ -41,7 +41,7 @@ public abstract class GameTest : IDisposable
 	protected void WaitFor(Func<bool> cond, float seconds = 10f)
 	{
 		for (int n = (int)(seconds / Engine.Step); n > 0 && !cond(); n--) Engine.Frame();
-		Assert.True(cond(), "condition not reached in " + seconds + " s");
+		Assert.True(cond(), "condition not reached in " + seconds + " s: " + Mode + ", " + G.gi.stat + ", turn " + G.gi.nowTurn);
 	}
 
 	// Free game with these characters (1-4 are unlocked); the first one picked is the human.
