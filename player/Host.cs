@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public class Host
@@ -31,7 +32,24 @@ public class Host
 
 	public bool Ended { get { return Application.quitting; } }
 
-	public void Wait(float seconds) { Engine.Run(seconds); }
+	// Buttons shown in each of the last frames: a blinking one is off for a quarter of a second.
+	private readonly Queue<HashSet<string>> shown = new Queue<HashSet<string>>();
+
+	// One frame of the engine's loop.
+	public void Frame()
+	{
+		Engine.Frame();
+		HashSet<string> now = new HashSet<string>();
+		foreach (Sprite s in Game.SM.sprOrder.Values)
+			if (s.Info.Type == eSpriteType.ST_BUTTON && s.Info.Visible && s.Info.Enabled) now.Add(s.Info.Name);
+		shown.Enqueue(now);
+		if (shown.Count > 20) shown.Dequeue();
+	}
+
+	public void Wait(float seconds)
+	{
+		for (int n = (int)Math.Ceiling(seconds / Engine.Step); n > 0 && !Ended; n--) Frame();
+	}
 
 	public Sprite Find(string name) { return Game.SM.spr[name] as Sprite; }
 
@@ -48,14 +66,14 @@ public class Host
 	{
 		Sprite s = Need(name);
 		MoveTo(s, 0, 0);
-		Engine.Frame();
+		Frame();
 		// A blinking button is pressed once it shows (a second at the most).
-		for (int i = 0; i < 60 && !s.isActive(); i++) Engine.Frame();
+		for (int i = 0; i < 60 && !s.isActive(); i++) Frame();
 		MoveTo(s, 0, 0);
 		Input.SetButton(0, true);
-		Engine.Frame();
+		Frame();
 		Input.SetButton(0, false);
-		Engine.Frame();
+		Frame();
 	}
 
 	// DX, DY in layout units, y downward as on screen.
@@ -63,25 +81,25 @@ public class Host
 	{
 		Sprite s = Need(name);
 		MoveTo(s, 0, 0);
-		Engine.Frame();
+		Frame();
 		Input.SetButton(0, true);
-		Engine.Frame();
+		Frame();
 		Vector3 start = Input.mousePosition;
 		const int steps = 5;
 		for (int i = 1; i <= steps; i++)
 		{
 			Input.SetMouse(start.x + dx * Game.rateW * i / steps, start.y - dy * Game.rateH * i / steps);
-			Engine.Frame();
+			Frame();
 		}
 		Input.SetButton(0, false);
-		Engine.Frame();
+		Frame();
 	}
 
 	public void Key(string name)
 	{
 		KeyCode k = Input.KeyOf(name);
 		Input.SetKey(k, true);
-		Engine.Frame();
+		Frame();
 		Input.SetKey(k, false);
 	}
 
@@ -109,12 +127,12 @@ public class Host
 		return ret;
 	}
 
-	// Buttons that are visible and enabled, in draw order.
+	// Buttons that are enabled and were visible in the last third of a second, in draw order.
 	public List<string> Buttons()
 	{
 		List<string> ret = new List<string>();
 		foreach (Sprite s in Game.SM.sprOrder.Values)
-			if (s.Info.Type == eSpriteType.ST_BUTTON && s.Info.Visible && s.Info.Enabled) ret.Add(s.Info.Name);
+			if (s.Info.Type == eSpriteType.ST_BUTTON && s.Info.Enabled && (s.Info.Visible || shown.Any(f => f.Contains(s.Info.Name)))) ret.Add(s.Info.Name);
 		return ret;
 	}
 }

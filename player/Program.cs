@@ -11,7 +11,7 @@ public static class Program
 	{
 		Debug.quiet = Environment.GetEnvironmentVariable("TOHOPOLY_LOG") == null;
 		Host host = new Host(args.Length > 0 ? args[0] : Host.DefaultAssets());
-		Engine.Frame();
+		host.Frame();
 		string line;
 		while (!host.Ended && (line = Console.ReadLine()) != null)
 		{

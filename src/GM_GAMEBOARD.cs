@@ -196,6 +196,7 @@ public class GM_GAMEBOARD : GameMode
 	    if(alwaysPopup) {
 		    getSpr("Popup").Info.Visible = true;
 		    getSpr("PopupMsg").Info.Visible = true;
+		    getSpr("PopupMsg").Info.Text = alwaysText;
         }
         // These debug-only keys force the next dice result: 0 means 10. F-keys place the matching
         // item number into the current player's first item slot.
@@ -671,6 +672,7 @@ public class GM_GAMEBOARD : GameMode
 							}
 						}
 						((TOHOPOLY)gameMgr).gi.stat = eGameStatus.CheckAllPower;
+						alwaysPopup = false;
 						updateScore();
 					}else{
 						((TOHOPOLY)gameMgr).gi.stat = eGameStatus.SelectStreet;
@@ -802,6 +804,7 @@ public class GM_GAMEBOARD : GameMode
 			break;
 			case "PopupBtn":
 			    getSpr("PopupBtn").Info.Visible = false;
+			    alwaysPopup = false;
 		        ((TOHOPOLY)gameMgr).gi.stat = eGameStatus.CheckAllPower;
 		        updateScore();
 			break;
@@ -836,6 +839,7 @@ public class GM_GAMEBOARD : GameMode
 						evalPlayerAsset(a.Owner);
 						
 						getSpr("PopupBtn").Info.Visible = false;
+						alwaysPopup = false;
 						drawEffect(a.mapx, a.mapy, 1); // 購入エフェクト
 						updateCell(a.ID);
 						((TOHOPOLY)gameMgr).gi.stat = eGameStatus.CheckAllPower;

@@ -40,7 +40,7 @@ public abstract class GameTest : IDisposable
 	// Runs frames until the condition holds (or fails after the given game time).
 	protected void WaitFor(Func<bool> cond, float seconds = 10f)
 	{
-		for (int n = (int)(seconds / Engine.Step); n > 0 && !cond(); n--) Engine.Frame();
+		for (int n = (int)(seconds / Engine.Step); n > 0 && !cond(); n--) H.Frame();
 		Assert.True(cond(), "condition not reached in " + seconds + " s: " + Mode + ", " + G.gi.stat + ", turn " + G.gi.nowTurn);
 	}
 
@@ -69,5 +69,6 @@ public abstract class GameTest : IDisposable
 	public void Dispose()
 	{
 		Directory.Delete(Path.GetDirectoryName(Data), true);
+		Assert.Empty(Engine.Errors);	// the game threw nothing along the way
 	}
 }

@@ -92,6 +92,9 @@ public class SpecialCellTests : GameTest
 		Draw(false, "F4");	// bless an own plot
 		Assert.IsType<GM_OKDLG>(Mode);
 		H.Click("Btn_OK");
+		H.Wait(0.1f);
+		Assert.Contains(H.Texts(), t => t.EndsWith("地鎮する土地を選んでください。"));
+		Assert.Contains("PopupBtn", H.Buttons());
 		human = Human.MPower;
 		H.Click("CellOwner047");
 		Assert.Equal(1, Area(47).Value);

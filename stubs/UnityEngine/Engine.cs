@@ -26,12 +26,18 @@ namespace UnityEngine
 
 		public static int frameCount { get; private set; }
 
+		private static readonly List<Exception> errors = new List<Exception>();
+
+		// The exceptions that game code has thrown since the last Reset.
+		public static IList<Exception> Errors { get { return errors.AsReadOnly(); } }
+
 		// Forgets every object, clock, input and cached asset, as a fresh start of the engine.
 		public static void Reset()
 		{
 			objects.Clear();
 			invokes.Clear();
 			doomed.Clear();
+			errors.Clear();
 			Time.now = 0;
 			frameCount = 0;
 			Input.Reset();
@@ -92,8 +98,13 @@ namespace UnityEngine
 			{
 				MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 				if (m == null) continue;
+				// As in the engine, an exception ends only this message: it is logged and the next frame runs.
 				try { m.Invoke(mb, null); }
-				catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+				catch (TargetInvocationException e)
+				{
+					errors.Add(e.InnerException);
+					Console.Error.WriteLine(e.InnerException);
+				}
 				return;
 			}
 		}
