@@ -74,6 +74,7 @@ public class Host
 		Frame();
 		Input.SetButton(0, false);
 		Frame();
+		Frame();	// the reaction that a mode makes on its next update
 	}
 
 	// DX, DY in layout units, y downward as on screen.

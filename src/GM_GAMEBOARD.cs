@@ -54,6 +54,7 @@ public class GM_GAMEBOARD : GameMode
         if(!gameMgr.LoadGame){
 			((TOHOPOLY)gameMgr).gi.nowTurn=0;
 			((TOHOPOLY)gameMgr).gi.advLine = -1;
+			gameMgr.scrCtrl.Clear();
 			((TOHOPOLY)gameMgr).gi.stat = eGameStatus.PrepareTurn;
 			getSpr("FONT").Info.Text=" ";
 			getSpr("FONT").Info.FontHeight=eFONTSIZE.FS_HUGE;

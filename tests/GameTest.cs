@@ -55,7 +55,7 @@ public abstract class GameTest : IDisposable
 			H.Click("Btn_SEL");
 		}
 		H.Click("Btn_Start");
-		Assert.IsType<GM_GAMEBOARD>(Mode);
+		Assert.NotNull(H.Find("DiceBtn"));	// on the board
 	}
 
 	protected PlayerInfo Entrant(int i) { return (PlayerInfo)G.gi.entryInfo[i]; }
@@ -64,6 +64,34 @@ public abstract class GameTest : IDisposable
 	protected bool HumanMayRoll()
 	{
 		return Mode is GM_GAMEBOARD && G.gi.stat == eGameStatus.WaitCommand && Entrant(G.gi.nowTurn % 4).User == 0 && H.Find("DiceBtn").isActive();
+	}
+
+	// Walks the human two steps onto a fortune cell (48 lucky, from 2; 50 accident, from 19), forces the outcome
+	// with an editor key and draws; returns the message.
+	protected string DrawFortune(PlayerInfo human, bool accident, string key)
+	{
+		WaitFor(HumanMayRoll, 60f);
+		if (accident) { human.X = 2; human.Y = 7; } else { human.X = 13; human.Y = 4; }
+		human.ReservedDice = 2;
+		H.Click("DiceBtn");
+		WaitFor(() => Mode is GM_MIKUJI);
+		Application.isEditor = true;
+		H.Key(key);
+		Application.isEditor = false;
+		H.Drag("Tutu", 20, 10);
+		Assert.True(H.Find("MjPopupMsg").Info.Visible);
+		string msg = H.Find("MjPopupMsg").Info.Text;
+		H.Click("Tutu");
+		Assert.IsNotType<GM_MIKUJI>(Mode);
+		return msg;
+	}
+
+	// No power, no spare life, no land.
+	protected void Broke(PlayerInfo p, int power)
+	{
+		p.MPower = (short)power;
+		p.Left = 0;
+		foreach (AreaInfo a in G.gi.areaInfo) if (a.Owner == p.ID) a.Owner = 0;
 	}
 
 	public void Dispose()

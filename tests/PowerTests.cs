@@ -23,24 +23,8 @@ public class PowerTests : GameTest
 	// A fortune (a spare life, F3) makes the board check everyone's power.
 	private void DrawLife()
 	{
-		WaitFor(HumanMayRoll);
-		Human.X = 13; Human.Y = 4;
-		Human.ReservedDice = 2;
-		H.Click("DiceBtn");
-		WaitFor(() => Mode is GM_MIKUJI);
-		Application.isEditor = true;
-		H.Key("F3");
-		Application.isEditor = false;
-		H.Drag("Tutu", 20, 10);
-		H.Click("Tutu");
+		DrawFortune(Human, false, "F3");
 		WaitFor(() => G.gi.stat != eGameStatus.CheckAllPower);
-	}
-
-	private void Broke(PlayerInfo p, int power)
-	{
-		p.MPower = (short)power;
-		p.Left = 0;
-		foreach (AreaInfo a in G.gi.areaInfo) if (a.Owner == p.ID) a.Owner = 0;
 	}
 
 	[Fact]

@@ -29,21 +29,7 @@ public class SpecialCellTests : GameTest
 		H.Click("DiceBtn");
 	}
 
-	// Two steps onto a fortune cell (48 lucky, from 2; 50 accident, from 19), a forced outcome, and the draw.
-	private string Draw(bool accident, string key)
-	{
-		if (accident) MoveFrom(2, 7, 2); else MoveFrom(13, 4, 2);
-		WaitFor(() => Mode is GM_MIKUJI);
-		Application.isEditor = true;
-		H.Key(key);
-		Application.isEditor = false;
-		H.Drag("Tutu", 20, 10);
-		Assert.True(H.Find("MjPopupMsg").Info.Visible);
-		string msg = H.Find("MjPopupMsg").Info.Text;
-		H.Click("Tutu");
-		Assert.IsNotType<GM_MIKUJI>(Mode);
-		return msg;
-	}
+	private string Draw(bool accident, string key) { return DrawFortune(Human, accident, key); }
 
 	[Fact]
 	public void HumanDrawsAFortune()
