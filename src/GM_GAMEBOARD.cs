@@ -2638,9 +2638,10 @@ public class GM_GAMEBOARD : GameMode
 // ロード
 	    public void LoadGameOperate() {
 			if(((TOHOPOLY)gameMgr).gi.advLine > 0) {
+				int line = ((TOHOPOLY)gameMgr).gi.advLine;	// SetScrCtrl starts the line at 0
 				OverlapMode(eGAMEMODE.GM_ADV,true);
 				((GM_ADV)gameMgr.CurrentMode).SetScrCtrl(gameMgr.scrCtrl);
-				((GM_ADV)gameMgr.CurrentMode).GlobalJump(((TOHOPOLY)gameMgr).gi.advLine);
+				((GM_ADV)gameMgr.CurrentMode).GlobalJump(line);
 		    }else{
 			    int plid = GI.nowTurn % GI.entryInfo.Count;
 			    PlayerInfo p = (PlayerInfo)GI.entryInfo[plid];

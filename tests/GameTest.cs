@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -56,6 +57,27 @@ public abstract class GameTest : IDisposable
 		}
 		H.Click("Btn_Start");
 		Assert.NotNull(H.Find("DiceBtn"));	// on the board
+	}
+
+	// NewGame: Reimu and three rivals; the first turn's scene comes up.
+	protected void StartStory()
+	{
+		ToTitle();
+		H.Click("NewGame");
+		Assert.Equal(new[] { 1, 2, 3, 4 }, G.gi.entryInfo.Cast<PlayerInfo>().Select(p => (int)p.ID).OrderBy(i => i));
+		Assert.Equal(1, StoryHuman.ID);
+		H.Click("Btn_Start");
+		Assert.Equal(1, G.gi.gameMode);
+		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
+	}
+
+	protected PlayerInfo StoryHuman { get { return G.gi.entryInfo.Cast<PlayerInfo>().First(p => p.User == 0); } }
+
+	// Clicks on the message window until the scene is over.
+	protected void ClickThrough()
+	{
+		for (int i = 0; i < 10 && Mode is GM_ADV; i++) H.Click("MsgFrame");
+		Assert.IsNotType<GM_ADV>(Mode);
 	}
 
 	protected PlayerInfo Entrant(int i) { return (PlayerInfo)G.gi.entryInfo[i]; }

@@ -7,27 +7,7 @@ public class StoryTests : GameTest
 {
 	public StoryTests() { Random.seed = 3; }
 
-	private PlayerInfo Human { get { return G.gi.entryInfo.Cast<PlayerInfo>().First(p => p.User == 0); } }
 	private string Msg { get { return H.Find("Msg").Info.Text.Trim(); } }
-
-	// NewGame: Reimu and three rivals; the first turn's scene comes up.
-	private void StartStory()
-	{
-		ToTitle();
-		H.Click("NewGame");
-		Assert.Equal(new[] { 1, 2, 3, 4 }, G.gi.entryInfo.Cast<PlayerInfo>().Select(p => (int)p.ID).OrderBy(i => i));
-		Assert.Equal(1, Human.ID);
-		H.Click("Btn_Start");
-		Assert.Equal(1, G.gi.gameMode);
-		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
-	}
-
-	// Clicks on the message window until the scene is over.
-	private void ClickThrough()
-	{
-		for (int i = 0; i < 10 && Mode is GM_ADV; i++) H.Click("MsgFrame");
-		Assert.IsNotType<GM_ADV>(Mode);
-	}
 
 	[Fact]
 	public void StoryStartsWithTheScenarioAndTheFirstScene()
@@ -54,9 +34,9 @@ public class StoryTests : GameTest
 		ClickThrough();
 		WaitFor(HumanMayRoll, 60f);
 		int turn = G.gi.nowTurn;
-		Human.X = 13; Human.Y = 2;	// on 42: two steps to 1
+		StoryHuman.X = 13; StoryHuman.Y = 2;	// on 42: two steps to 1
 		Area(1).Owner = 0;
-		Human.ReservedDice = 2;
+		StoryHuman.ReservedDice = 2;
 		H.Click("DiceBtn");
 		WaitFor(() => Mode is GM_YSENODLG);
 		H.Click("Btn_YES");
@@ -110,7 +90,7 @@ public class StoryTests : GameTest
 		ClickThrough();
 		Assert.False(G.Achieve[4]);
 		foreach (PlayerInfo p in G.gi.entryInfo) if (p.User != 0) Broke(p, -10);
-		DrawFortune(Human, false, "F3");
+		DrawFortune(StoryHuman, false, "F3");
 		WaitFor(() => Mode is GM_ADV && Msg == "これで幻想郷は平和になったわ。", 30f);
 		H.Click("MsgFrame");
 		Assert.IsType<GM_TITLEMENU>(Mode);
