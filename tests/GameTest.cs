@@ -71,6 +71,21 @@ public abstract class GameTest : IDisposable
 		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
 	}
 
+	// A story game whose human buys free land (1, two steps from 42); its scene comes up.
+	protected void BuyInStory()
+	{
+		StartStory();
+		ClickThrough();
+		WaitFor(HumanMayRoll, 60f);
+		StoryHuman.X = 13; StoryHuman.Y = 2;
+		Area(1).Owner = 0;
+		StoryHuman.ReservedDice = 2;
+		H.Click("DiceBtn");
+		WaitFor(() => Mode is GM_YSENODLG);
+		H.Click("Btn_YES");
+		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
+	}
+
 	protected PlayerInfo StoryHuman { get { return G.gi.entryInfo.Cast<PlayerInfo>().First(p => p.User == 0); } }
 
 	// Clicks on the message window until the scene is over.

@@ -115,16 +115,7 @@ public class SaveLoadTests : GameTest
 	[Fact]
 	public void AStorySceneResumesWhereItWasSaved()
 	{
-		StartStory();
-		ClickThrough();
-		WaitFor(HumanMayRoll, 60f);
-		StoryHuman.X = 13; StoryHuman.Y = 2;	// on 42: two steps to 1, free land
-		Area(1).Owner = 0;
-		StoryHuman.ReservedDice = 2;
-		H.Click("DiceBtn");
-		WaitFor(() => Mode is GM_YSENODLG);
-		H.Click("Btn_YES");
-		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
+		BuyInStory();
 		H.Click("SysBtn");
 		WaitFor(() => Mode is GM_SYSDLG);
 		H.Click("Btn_SAVE");

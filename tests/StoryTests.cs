@@ -30,17 +30,8 @@ public class StoryTests : GameTest
 	[Fact]
 	public void BuyingPlaysItsSceneAndTheBoardGoesOn()
 	{
-		StartStory();
-		ClickThrough();
-		WaitFor(HumanMayRoll, 60f);
+		BuyInStory();
 		int turn = G.gi.nowTurn;
-		StoryHuman.X = 13; StoryHuman.Y = 2;	// on 42: two steps to 1
-		Area(1).Owner = 0;
-		StoryHuman.ReservedDice = 2;
-		H.Click("DiceBtn");
-		WaitFor(() => Mode is GM_YSENODLG);
-		H.Click("Btn_YES");
-		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
 		Assert.Equal("この土地、いただきます。", Msg);
 		Assert.Equal("1", G.scrCtrl.getValue("Own神社の参道"));
 		ClickThrough();

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		internal static double now;
 		public static float time { get { return (float)now; } }
-		public static float deltaTime { get { return Engine.Step; } }
 	}
 
 	public static class Engine
@@ -24,7 +23,7 @@ namespace UnityEngine
 		private static readonly List<Invoke> invokes = new List<Invoke>();
 		private static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
 
-		public static int frameCount { get; private set; }
+		private static int frameCount;
 
 		private static readonly List<Exception> errors = new List<Exception>();
 
@@ -46,8 +45,6 @@ namespace UnityEngine
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }
-
-		public static IEnumerable<GameObject> Objects { get { return objects.ToArray(); } }
 
 		// One frame: Start on new behaviours, then Update, due invokes and destructions, then OnGUI.
 		public static void Frame()

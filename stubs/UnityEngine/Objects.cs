@@ -9,8 +9,6 @@ namespace UnityEngine
 		private string _name = string.Empty;
 		public virtual string name { get { return _name; } set { _name = value; } }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
 		// The object goes when the game clock has moved on by t seconds.
 		public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
 
@@ -79,7 +77,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return gameObject.GetComponent<AudioSource>(); } }
 		public GUITexture guiTexture { get { return gameObject.GetComponent<GUITexture>(); } }
 		public Renderer renderer { get { return gameObject.GetComponent<Renderer>(); } }
-		public T[] GetComponents<T>() where T : Component { return gameObject.GetComponents<T>(); }
 	}
 
 	public class Transform : Component
@@ -89,7 +86,6 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		public bool enabled = true;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -121,7 +117,6 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Font() { }
 		public Font(string name) { this.name = name; }
 	}
 
