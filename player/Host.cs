@@ -54,10 +54,10 @@ public class Host
 	public Sprite Find(string name) { return Game.SM.spr[name] as Sprite; }
 
 	// The sprite's centre on screen, in the engine's mouse coordinates (from the bottom).
-	private void MoveTo(Sprite s, float dx, float dy)
+	private void MoveTo(Sprite s)
 	{
-		float x = s.Info.rx + s.Info.X + s.Info.Width / 2f + dx;
-		float y = s.Info.ry + s.Info.Y + s.Info.Height / 2f + dy;
+		float x = s.Info.rx + s.Info.X + s.Info.Width / 2f;
+		float y = s.Info.ry + s.Info.Y + s.Info.Height / 2f;
 		Input.SetMouse(x * Game.rateW, Screen.height - y * Game.rateH);
 	}
 
@@ -65,11 +65,11 @@ public class Host
 	public void Click(string name)
 	{
 		Sprite s = Need(name);
-		MoveTo(s, 0, 0);
+		MoveTo(s);
 		Frame();
 		// A blinking button is pressed once it shows (a second at the most).
 		for (int i = 0; i < 60 && !s.isActive(); i++) Frame();
-		MoveTo(s, 0, 0);
+		MoveTo(s);
 		Input.SetButton(0, true);
 		Frame();
 		Input.SetButton(0, false);
@@ -81,7 +81,7 @@ public class Host
 	public void Drag(string name, float dx, float dy)
 	{
 		Sprite s = Need(name);
-		MoveTo(s, 0, 0);
+		MoveTo(s);
 		Frame();
 		Input.SetButton(0, true);
 		Frame();
