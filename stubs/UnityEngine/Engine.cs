@@ -83,11 +83,6 @@ namespace UnityEngine
 			Time.now = frameCount * (double)Step;
 		}
 
-		public static void Run(float seconds)
-		{
-			for (int n = (int)Math.Ceiling(seconds / Step); n > 0 && !Application.quitting; n--) Frame();
-		}
-
 		// The engine finds these messages by name, private ones and those of base classes included.
 		private static void Call(MonoBehaviour mb, string name)
 		{
