@@ -644,6 +644,7 @@ public class GM_GAMEBOARD : GameMode
 					}
 					break;
 				case eGameStatus.AskGameOver:
+					alwaysPopup = false;
 					if(gameMgr.returnValue.Value == 0) {
 						// Defeated returns true when the game has ended, either with a win state
 						// or a loss banner. In that case the turn must not move forward.

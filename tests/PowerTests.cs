@@ -85,6 +85,26 @@ public class PowerTests : GameTest
 	}
 
 	[Fact]
+	public void TheGameOverAnswerEndsTheReleasePick()
+	{
+		StartFreeGame(4, 1, 2, 3);
+		Broke(Human, 0);
+		Area(3).Owner = 4;
+		WaitFor(HumanMayRoll);
+		Area(1).Owner = 2;
+		Human.ReservedDice = 3;
+		H.Click("DiceBtn");
+		WaitFor(() => Mode is GM_OKDLG);
+		H.Click("Btn_OK");
+		H.Click("CellOwner003");
+		H.Click("Btn_YES");	// her last land, still short
+		Assert.Contains(H.Texts(), t => t.Contains("ゲームオーバーです"));
+		H.Click("Btn_NO");
+		StartFreeGame(4, 1, 2, 3);	// the next game's board has no pinned prompt
+		Assert.DoesNotContain(H.Texts(), t => t.EndsWith("解放する土地を選んでください。"));
+	}
+
+	[Fact]
 	public void ComputerReleasesItsDearestLandOrIsDefeated()
 	{
 		StartFreeGame(4, 1, 2, 3);
