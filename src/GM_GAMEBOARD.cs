@@ -737,6 +737,7 @@ public class GM_GAMEBOARD : GameMode
 				// A return value above 99 means a save was loaded, so the board is rebuilt from
 				// the loaded state.
 				if(gameMgr.returnValue.Value > 99) {
+					if(isStory) LoadScn();	// the loaded game's own scenario, as OnStart loads it
 					LoadGameOperate();
 				}
 				break;
@@ -747,6 +748,7 @@ public class GM_GAMEBOARD : GameMode
 					gameMgr.StopBgm();
 					ChangeMode(eGAMEMODE.GM_TITLEMENU);
 				}else if(gameMgr.returnValue.Value > 99) {
+					if(isStory) LoadScn();
 					LoadGameOperate();
 				}
 				break;

@@ -59,13 +59,14 @@ public abstract class GameTest : IDisposable
 		Assert.NotNull(H.Find("DiceBtn"));	// on the board
 	}
 
-	// NewGame: Reimu and three rivals; the first turn's scene comes up.
-	protected void StartStory()
+	// NewGame: Reimu (or the character named, picked by its Entry) and three rivals; the first turn's scene comes up.
+	protected void StartStory(int human = 1)
 	{
 		ToTitle();
 		H.Click("NewGame");
 		Assert.Equal(new[] { 1, 2, 3, 4 }, G.gi.entryInfo.Cast<PlayerInfo>().Select(p => (int)p.ID).OrderBy(i => i));
-		Assert.Equal(1, StoryHuman.ID);
+		H.Click("Entry" + (G.gi.entryInfo.Cast<PlayerInfo>().ToList().FindIndex(p => p.ID == human) + 1));
+		Assert.Equal(human, StoryHuman.ID);
 		H.Click("Btn_Start");
 		Assert.Equal(1, G.gi.gameMode);
 		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);

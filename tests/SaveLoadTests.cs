@@ -30,9 +30,9 @@ public class SaveLoadTests : GameTest
 	}
 
 	// A story game on the human's turn, saved to slot 1 from the board's menu.
-	private void SaveStoryGame()
+	private void SaveStoryGame(int human = 1)
 	{
-		StartStory();
+		StartStory(human);
 		ClickThrough();
 		WaitFor(HumanMayRoll, 60f);
 		Menu();
@@ -110,6 +110,28 @@ public class SaveLoadTests : GameTest
 		Assert.Equal(power, StoryHuman.MPower);
 		Assert.Equal(0, Area(41).Owner);
 		Assert.Equal(power.ToString(), H.Find("Score" + (G.gi.entryInfo.IndexOf(StoryHuman) + 1)).Info.Text);
+	}
+
+	[Fact]
+	public void AnotherCharactersStoryLoadedFromTheMenuPlaysItsOwnScript()
+	{
+		SaveStoryGame(2);	// Sanae's
+		Menu();
+		H.Click("Btn_TITLE");
+		H.Click("Btn_YES");
+		StartStory();	// Reimu's
+		ClickThrough();
+		WaitFor(HumanMayRoll, 60f);
+		Menu();
+		H.Click("Btn_LOAD");
+		UseSlot1(true);
+		Assert.Equal(2, StoryHuman.ID);
+		StoryHuman.ReservedDice = 2;	// 36 -> 39, free land
+		H.Click("DiceBtn");
+		WaitFor(() => Mode is GM_YSENODLG);
+		H.Click("Btn_YES");
+		WaitFor(() => Mode is GM_ADV && H.Find("Msg").Info.Visible);
+		Assert.Equal("この土地、いただきます。", H.Find("Msg").Info.Text.Trim());	// not Reimu's 先を越されたわね……
 	}
 
 	[Fact]
