@@ -2640,6 +2640,11 @@ public class GM_GAMEBOARD : GameMode
 		
 // ロード
 	    public void LoadGameOperate() {
+			// the loaded game's human and panel faces, as OnStart sets them
+			for(int k=0;k<GI.entryInfo.Count;k++) {
+				if(((PlayerInfo)GI.entryInfo[k]).User == 0) userPlayer = (PlayerInfo)GI.entryInfo[k];
+				getSpr("ScorePanel"+(k+1)).Info.Cell = ((PlayerInfo)GI.entryInfo[k]).ID-1;
+			}
 			if(((TOHOPOLY)gameMgr).gi.advLine > 0) {
 				int line = ((TOHOPOLY)gameMgr).gi.advLine;	// SetScrCtrl starts the line at 0
 				OverlapMode(eGAMEMODE.GM_ADV,true);

@@ -113,6 +113,27 @@ public class SaveLoadTests : GameTest
 	}
 
 	[Fact]
+	public void AfterAMenuLoadTheShopServesTheLoadedHuman()
+	{
+		SaveStoryGame();
+		H.Find("ScorePanel1").Info.Cell = 7;
+		Menu();
+		H.Click("Btn_LOAD");
+		UseSlot1(true);
+		for (int i = 0; i < 4; i++) Assert.Equal(Entrant(i).ID - 1, H.Find("ScorePanel" + (i + 1)).Info.Cell);	// faces follow the loaded order
+		short power = StoryHuman.MPower;
+		StoryHuman.X = 12; StoryHuman.Y = 4;
+		StoryHuman.ReservedDice = 2;	// 47 -> 48 -> 5, the shop
+		H.Click("DiceBtn");
+		WaitFor(() => Mode is GM_KORIN);
+		int item = H.Find("ItemIcon1").Info.Cell, cost = int.Parse(H.Find("ItemCost1").Info.Text);
+		H.Click("ItemIcon1");
+		H.Click("Btn_OK");
+		Assert.Equal(power - cost, StoryHuman.MPower);
+		Assert.Equal(item, StoryHuman.item[0]);
+	}
+
+	[Fact]
 	public void AnotherCharactersStoryLoadedFromTheMenuPlaysItsOwnScript()
 	{
 		SaveStoryGame(2);	// Sanae's
