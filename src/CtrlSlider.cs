@@ -88,20 +88,16 @@ public class CtrlSlider : Ctrl
 			float x = p.x - Slider.Info.rx;
 			float y = p.y - Slider.Info.ry;
 			if( Dir == eSlider.Horizontal ){
-				// Clamped positions skip DoUpdate, so value is not recomputed when the knob hits
-				// an end.
+				// A position past an end is clamped to it, and the value follows the knob there too.
 				if( x <= minPos  )	Slider.Info.X = minPos;
 				else if( maxPos < x ) Slider.Info.X = maxPos;
-				else{	Slider.Info.X = (int)x;
-						 DoUpdate();
-				}
+				else	Slider.Info.X = (int)x;
 			}else{
 				if( y <= minPos )	Slider.Info.Y = minPos;
 				else if( maxPos < y ) Slider.Info.Y = maxPos;
-				else{ 	Slider.Info.Y = (int)y;
-						 DoUpdate();
-				}
+				else 	Slider.Info.Y = (int)y;
 			}
+			DoUpdate();
 		}
 		return( true );
 	}

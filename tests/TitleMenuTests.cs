@@ -13,6 +13,8 @@ public class TitleMenuTests : GameTest
 		H.Drag("Slider_AUTO", 100, 0);
 		Assert.Equal(5, G.sysInfo.BGM_Volume);
 		Assert.Equal(3, G.sysInfo.AUTOSPEED);
+		H.Drag("Slider_SPEED", 2000, 0);	// the first move lands past the end
+		Assert.Equal(10, G.sysInfo.SPEED);
 		Assert.Equal(0.5f, ((UnityEngine.AudioSource)G.bgmObj[0]).volume);
 		byte[] before = File.ReadAllBytes(Path.Combine(Data, "Sys", "System.dat"));
 		H.Click("Btn_OK");
