@@ -112,18 +112,20 @@ public class Host
 	}
 
 	// The texts of the last frame that fall on the screen, each with the corner of its area; the segments of one area
-	// joined.
+	// joined, with " / " where a new row begins.
 	public List<string> Texts()
 	{
 		List<string> ret = new List<string>();
 		Rect screen = new Rect(0, 0, Screen.width, Screen.height);
 		Rect prev = new Rect(-1, -1, -1, -1);
+		int prevRow = 0;
 		foreach (GUILayout.DrawnText t in GUILayout.Drawn)
 		{
 			if (!t.area.Overlaps(screen) || string.IsNullOrEmpty(t.text)) continue;
-			if (ret.Count > 0 && t.area.Equals(prev)) ret[ret.Count - 1] += t.text;
+			if (ret.Count > 0 && t.area.Equals(prev)) ret[ret.Count - 1] += (t.row != prevRow ? " / " : "") + t.text;
 			else ret.Add(string.Format("[{0},{1}] {2}", t.area.x, t.area.y, t.text));
 			prev = t.area;
+			prevRow = t.row;
 		}
 		return ret;
 	}

@@ -30,7 +30,8 @@ public class TextDraw {
 		Parse( str );
 
 		// Segments are drawn in parse order. A line-break segment ends the current horizontal
-		// group and opens a new one, with flexible space on both sides so each row is centred.
+		// group and opens a new one, with flexible space on both sides so each row is centred,
+		// and its text then starts the new row.
 		foreach( MessageText o in msgs ) {
 			if ( ( o.attr & (byte)eTEXTATTRIBUTE.TA_LINEFEED ) == (int)eTEXTATTRIBUTE.TA_LINEFEED ) {
 
@@ -39,7 +40,6 @@ public class TextDraw {
 				GUILayout.EndHorizontal();
 				GUILayout.BeginHorizontal();
 				GUILayout.FlexibleSpace();
-				continue;
 			}
 
 			{
@@ -47,7 +47,7 @@ public class TextDraw {
 				byte	fs	;
 				GUI.color = new Color( o.color.r , o.color.g , o.color.b , o.color.a );
 				fs = (byte)((o.attr & (byte)eTEXTATTRIBUTE.TAMASK_SIZE)>>3);
-				GUI.skin.font = font[(int)sz];
+				GUI.skin.font = font[(int)fs];
 				GUILayout.Label( o.letter );
 			}
 		}
@@ -90,25 +90,27 @@ public class TextDraw {
 					string[] args = tags[0].Split( strdelim );
 
 					// Tag words are separated by spaces, and the last command word found decides
-					// the command type.
+					// the command type. An attribute word is matched by its name before '='.
 					foreach (string arg in args) {
 						
-						switch (arg.ToUpper()) {
+						switch (arg.Split('=')[0].ToUpper()) {
 							case "BR" : // <BR/>
-								cmdtype = eMLCommand.MLCMD_BOLD;
+								cmdtype = eMLCommand.MLCMD_LF;
 								break;
 							case "FONT" :
 								cmdtype = eMLCommand.MLCMD_FONT;
 								break;
 							case "COLOR" : // <FONT COLOR="#44ff11"
-								int num = arg.IndexOf('#');
-								float r = System.Convert.ToInt32( arg.Substring(num,2) )/255.0f;
-								float g = System.Convert.ToInt32( arg.Substring(num+2,2) )/255.0f;
-								float b = System.Convert.ToInt32( arg.Substring(num+4,2) )/255.0f;
+								int num = arg.IndexOf('#') + 1;
+								if( num == 0 ) break;	// no value
+								float r = System.Convert.ToInt32( arg.Substring(num,2), 16 )/255.0f;
+								float g = System.Convert.ToInt32( arg.Substring(num+2,2), 16 )/255.0f;
+								float b = System.Convert.ToInt32( arg.Substring(num+4,2), 16 )/255.0f;
 								col = new Color( r, g, b, 1.0f );
 								break;
 							case "SIZE" : // <FONT SIZE="1">
-								size = int.Parse(arg.Substring(arg.IndexOf('"'),1));
+								if( arg.IndexOf('=') < 0 ) break;	// no value
+								size = int.Parse(arg.Substring(arg.IndexOf('=') + 1).Trim('"'));
 								break;
 							case "B" :
 								cmdtype = eMLCommand.MLCMD_BOLD;

@@ -49,7 +49,7 @@ public class PowerTests : GameTest
 		Human.ReservedDice = 3;
 		H.Click("DiceBtn");
 		WaitFor(() => Mode is GM_OKDLG);
-		Assert.Contains(H.Texts(), t => t.Contains("パワーが足りません。"));
+		Assert.Contains(H.Texts(), t => t.EndsWith("パワーが足りません。 / 土地を開放してパワーを補充してください。"));	// <BR> starts a row
 		H.Click("Btn_OK");
 		Assert.Equal(eGameStatus.SelectRelease, G.gi.stat);
 		H.Wait(0.1f);
