@@ -42,7 +42,8 @@ public class GUISpriteManager
 	public Sprite				DuplicateSprite( Sprite si, string newName )
 	{
 		Sprite dup = new Sprite();
-		dup = si;
+		dup.Info = si.Info.Clone();
+		dup.Texture = si.Texture;
 		dup.Info.Name = newName;
 		CreateSprite( dup );
 		return dup;
@@ -98,9 +99,9 @@ public class GUISpriteManager
 				GUI.BeginGroup( new Rect( x * rateW, y * rateH, s.Info.Width * rateW, s.Info.Height * rateH ) );
 				col = new Color( s.Info.Red, s.Info.Green, s.Info.Blue, s.Info.Alpha * alpha );
 				GUI.color = col;
-				// The cell index picks the column by modulo Col and the row by division by Col.
-				// For example, with Col 4 and cell 5, that is column 1, row 1.
-				GUI.DrawTexture( new Rect( -( s.Info.U + s.Info.Cell % s.Info.Col * s.Info.CellWidth ) * rateW,
+				// The cell index plus the animation frame picks the column by modulo Col and the row
+				// by division by Col. For example, with Col 4 and cell 5, that is column 1, row 1.
+				GUI.DrawTexture( new Rect( -( s.Info.U + ( s.Info.Cell + s.Info.AnimPos ) % s.Info.Col * s.Info.CellWidth ) * rateW,
 										   -( s.Info.V + ( s.Info.Cell + s.Info.AnimPos ) / s.Info.Col * s.Info.CellHeight ) * rateH,
 										   s.Info.UW * rateW, s.Info.VH * rateH ), s.Texture );
 				GUI.EndGroup();
@@ -183,9 +184,12 @@ public class GUISpriteManager
 				// through to sprites underneath.
 				if ( s.Info.PixelCheck )
 				{
-					int tx = (int)px - ( s.Info.rx + s.Info.X );
-					int ty = (int)py - ( s.Info.ry + s.Info.Y );
-					if ( s.Texture.GetPixel( tx, ty ).a < 1.0f )
+					// The pixel tested is the one drawn there: the source offset and the cell are
+					// added as DoGUI adds them, and the texture's rows count from the bottom.
+					int cell = s.Info.Type == eSpriteType.ST_BUTTON ? (int)s.Info.ButtonStat : s.Info.Cell + s.Info.AnimPos;
+					int tx = (int)px - ( s.Info.rx + s.Info.X ) + s.Info.U + cell % s.Info.Col * s.Info.CellWidth;
+					int ty = (int)py - ( s.Info.ry + s.Info.Y ) + s.Info.V + cell / s.Info.Col * s.Info.CellHeight;
+					if ( s.Texture.GetPixel( tx, s.Texture.height - 1 - ty ).a < 1.0f )
 					{
 						continue;
 					}

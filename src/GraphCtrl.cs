@@ -13,13 +13,13 @@ public class TextureCtrl{
     // Textureを上書き
     public void Reload( string texname, string filename ){
         Debug.Log( "TextureCtrl Reload " + texname + " " + filename );
-        // Only replaces a name already cached; unknown names are left alone and only logged.
+        // Only replaces a name already cached; unknown names are left alone and only logged. A
+        // missing resource keeps the cached texture, as ReloadEx does for a missing file.
         if( texlist.ContainsKey( texname ) ){
-            texlist.Remove( texname );
             Texture2D tex = Resources.Load("Graph/" + filename, typeof(Texture2D) ) as Texture2D;
+            if( tex == null ){ Debug.Log( "tex is null" ); return; }
+            texlist.Remove( texname );
             texlist.Add( texname, tex );
-            // If the resource is missing tex is null and this log line throws, after null was
-            // stored.
             Debug.Log( "TextureCtrl Reload : " + filename + " " + tex.width + " " + tex.height );
         }else{
             Debug.Log( "tex is null" );
@@ -69,9 +69,9 @@ public class TextureCtrl{
             if( tex == null ){
                 Debug.Log( "tex is null" );
             }
-            // A missing resource is cached as null, and the log line after it then throws.
+            // A missing resource is cached as null, so that a later Reload of the name can fill it.
             texlist.Add( name, tex );
-            Debug.Log( "TextureCtrl Load : " + name + " " + tex.width + " " + tex.height );
+            if( tex != null ) Debug.Log( "TextureCtrl Load : " + name + " " + tex.width + " " + tex.height );
         }
         return (Texture2D)texlist[ name ];
     }
@@ -259,6 +259,11 @@ public class SpriteInfo
         Affiliation = 0F;
         ButtonStat = eButtonState.NORMAL;
         Toggled = false;
+    }
+    // 中身を写した別のSpriteInfo
+    public SpriteInfo Clone()
+    {
+        return (SpriteInfo)MemberwiseClone();
     }
 }
 
