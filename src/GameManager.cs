@@ -106,8 +106,8 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The stack is popped into the list top first, then pushed back in that order, so the stack
-	/// ends up as it began. Index 0 of the list holds the former top.
+	/// The stack is popped into the list top first, then pushed back from the list's end, so the
+	/// stack ends up as it began. Index 0 of the list holds the former top.
 	/// </summary>
 	public void StackToArrayList(Stack st, ref ArrayList hVal) {
 		hVal = new ArrayList();
@@ -115,18 +115,18 @@ public class GameManager : MonoBehaviour {
 		for(int i = 0; i < n; i++) {
 			hVal.Add(st.Pop());
 		}
-		for(int i = 0; i < hVal.Count; i++) {
+		for(int i = hVal.Count - 1; i >= 0; i--) {
 			st.Push(hVal[i]);
 		}
 	}
 	
 	/// <summary>
-	/// Pushing from index 0 upward puts the last element on top. A list from StackToArrayList
-	/// therefore comes back reversed unless it is reversed first.
+	/// Pushing from the list's end puts index 0 on top, so a list from StackToArrayList comes
+	/// back as the stack it was taken from.
 	/// </summary>
 	public void ArrayListToStack(ArrayList hVal, ref Stack st) {
 		st = new Stack();
-		for(int i = 0; i < hVal.Count; i++) {
+		for(int i = hVal.Count - 1; i >= 0; i--) {
 			st.Push(hVal[i]);
 		}
 	}
@@ -671,7 +671,7 @@ public class GameManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Volume is on a 0-10 scale. Returns null when the clip is missing or when this object already
-	/// has 10 AudioSources.
+	/// has 10 AudioSources. Each source is on this object and goes when its clip ends.
 	/// </summary>
 	public AudioSource PlaySe(string fname, bool loop) {
 		AudioClip clip = Resources.Load("Sound/" + fname, typeof(AudioClip)) as AudioClip;
@@ -685,11 +685,12 @@ public class GameManager : MonoBehaviour {
 		AudioSource[] current = gameObject.GetComponents<AudioSource>();
 		
 		if (current.Length < 10) {
-			AudioSource source = sound_obj.AddComponent<AudioSource>();
+			AudioSource source = gameObject.AddComponent<AudioSource>();
 			source.clip = clip;
 			source.volume = (float)sysInfo.SE_Volume / 10;
 			source.Play ();
 			Destroy(sound_obj, clip.length);
+			Destroy(source, clip.length);
 			return source;
 		}
 		return null;

@@ -81,7 +81,8 @@ public class ScriptCtrl
 	// スクリプトが実行中かしらんな
 	public bool isInScript()
 	{
-		return this.globalLine < this.scrData.Count;
+		// goto や gosub の行き先のラベルが無いと -1 になる
+		return 0 <= this.globalLine && this.globalLine < this.scrData.Count;
 	}
 	
 	// --- isJumpable ---
