@@ -185,13 +185,13 @@ public class GM_CHARASELECT : GameMode
 					GI.entryInfo.Add(nchara);
 				}
 			}
-			// This indexes slots 0..3 directly, so it relies on four entrants being present after
-			// the fill.
-			for(k=0;k<4;k++)
+			// This goes over the entrants present after the fill, fewer than four when too few
+			// characters are unlocked.
+			for(k=0;k<GI.entryInfo.Count;k++)
 			{ // 全員を敵にする
 				((PlayerInfo)GI.entryInfo[k]).User = 1 ;
 			}
-			((PlayerInfo)GI.entryInfo[Random.Range(0,4)]).User = 0 ; // ランダムで1キャラをプレイヤーに
+			((PlayerInfo)GI.entryInfo[Random.Range(0,GI.entryInfo.Count)]).User = 0 ; // ランダムで1キャラをプレイヤーに
 
 			getSpr("Btn_SEL").setEnabled(false);
 			getSpr("Btn_Start").setEnabled(true);

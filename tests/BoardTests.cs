@@ -23,6 +23,12 @@ public class CharaSelectTests : GameTest
 		Assert.Single(G.gi.entryInfo.Cast<PlayerInfo>(), p => p.User == 0);
 		H.Click("Btn_Reset");
 		Assert.Empty(G.gi.entryInfo);
+		G.Achieve[3] = false;	// with three unlocked, the random fill stops at three
+		H.Click("Btn_Random");
+		Assert.Equal(3, G.gi.entryInfo.Count);
+		Assert.Single(G.gi.entryInfo.Cast<PlayerInfo>(), p => p.User == 0);
+		G.Achieve[3] = true;
+		H.Click("Btn_Reset");
 
 		H.Click("Btn_SEL");
 		H.Click("Btn_SEL");
