@@ -50,11 +50,11 @@ public class GM_ROLLDICE : GameMode {
 	public override void OnUpdate() {
 		int n = 0;
 		for (int i = 0; i < MaxDice; i++) {
-			// A die with speed under 1 counts as stopped; its final face is picked once, on the
-			// frame it stops.
+			// A die with speed under 1 counts as stopped; its final face is picked once, while it
+			// still shows a tumbling face (cells 6 to 11), also when a collision stopped it dead.
 			if (v[i].magnitude < 1) {
 				n++;
-				if (v[i] != Vector3.zero) {
+				if (getSpr("Dice"+(i+1)).Info.Cell >= 6) {
 					v[i] = Vector3.zero;
 					if (CheatDice[i] < 0) {
 						getSpr("Dice"+(i+1)).Info.Cell = Random.Range(0, 6);
@@ -69,16 +69,16 @@ public class GM_ROLLDICE : GameMode {
 				if (nCol >= 0) {
 					Debug.Log("Collisioned!!!!!!!!!");
 					// Fast collisions swap velocities, each gaining 10 units along its direction;
-					// slow ones stop both dice on random faces, ignoring any cheat.
+					// slow ones stop both dice, on their fixed faces when the roll is fixed.
 					if (v[i].magnitude > 10) {
 						Vector3 tmp = v[i];
 						v[i] = v[nCol] + v[nCol].normalized * 10;
 						v[nCol] = tmp + tmp.normalized * 10;
 					} else {
 						v[i] = Vector3.zero;
-						getSpr("Dice"+(i+1)).Info.Cell = Random.Range(0, 6);
+						getSpr("Dice"+(i+1)).Info.Cell = CheatDice[i] < 0 ? Random.Range(0, 6) : CheatDice[i];
 						v[nCol] = Vector3.zero;
-						getSpr("Dice"+(nCol+1)).Info.Cell = Random.Range(0, 6);
+						getSpr("Dice"+(nCol+1)).Info.Cell = CheatDice[nCol] < 0 ? Random.Range(0, 6) : CheatDice[nCol];
 					}
 				}
 				// Friction: speed scales by 0.75 each frame, so 100 drops below 1 after about 17
@@ -129,6 +129,7 @@ public class GM_ROLLDICE : GameMode {
 		Result = n;
 		ArrayList al = new ArrayList();
 		if (n < 0) return;
+		if (MaxDice == 1 && n <= 6) CheatDice[0] = n - 1;
 		if (MaxDice == 2) {
 			for (int i = 1; i <= 6; i++) {
 				for (int j = 1; j <= 6; j++) {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -82,6 +83,28 @@ public class BoardTurnTests : GameTest
 	{
 		H.Click("DiceBtn");
 		Assert.IsType<GM_ROLLDICE>(Mode);
+	}
+
+	[Fact]
+	public void ADieStoppedDeadByACollisionShowsItsFace()
+	{
+		StartFreeGame(4, 1, 2, 3);
+		WaitFor(HumanMayRoll);
+		Human.X = 13; Human.Y = 4;	// on 2
+		Human.ReservedDice = 7;
+		Roll();
+		// Die 1 at rest, die 2 running fast into it: die 2 takes die 1's speed, none, and stops dead.
+		Vector3[] v = (Vector3[])typeof(GM_ROLLDICE).GetField("v", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Mode);
+		Sprite d1 = H.Find("Dice1"), d2 = H.Find("Dice2");
+		d1.Info.X = 600; d2.Info.X = 660; d1.Info.Y = d2.Info.Y = 40;
+		v[0] = Vector3.zero; d1.Info.Cell = 0;
+		v[1] = new Vector3(-50, 0, 0);
+		int[] cells = null;
+		while (Mode is GM_ROLLDICE) { cells = new[] { d1.Info.Cell, d2.Info.Cell }; H.Frame(); }
+		Assert.All(cells, c => Assert.InRange(c, 0, 5));
+		Assert.Equal(7, cells.Sum() + 2);
+		WaitFor(() => Mode is GM_YSENODLG);
+		Assert.Equal(44, CellOf(Human));	// 47, 48, 5, 4, 6, 7, 44
 	}
 
 	[Fact]

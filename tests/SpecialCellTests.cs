@@ -184,8 +184,13 @@ public class SpecialCellTests : GameTest
 		Assert.Equal(1, Human.DiceUseNum);
 		H.Click("Btn_NO");
 		WaitFor(HumanMayRoll, 60f);
+		Human.X = 13; Human.Y = 4;	// on 2
+		Human.ReservedDice = 4;
 		H.Click("DiceBtn");
 		Assert.Equal(1, ((GM_ROLLDICE)Mode).OwnerList.Cast<Sprite>().Count(d => d.Info.Visible));	// one die this time
+		WaitFor(() => Mode is GM_ROLLDICE == false);
+		WaitFor(() => G.gi.stat != eGameStatus.Progress);
+		Assert.Equal(4, CellOf(Human));	// a reserved roll with one die too: 47, 48, 5, 4
 	}
 
 	[Fact]
