@@ -1053,7 +1053,11 @@ public class GM_GAMEBOARD : GameMode
 			    PlayerInfo p = (PlayerInfo)GI.entryInfo[ply];
 			    Debug.Log("Com Dice num = " + p.DiceNum);
 			    ((GM_ROLLDICE)gameMgr.CurrentMode).setDiceNum(p.DiceUseNum);
-			    if(p.AutoDice) {
+			    // A charm's reserved roll comes first, as for the human, and is used once.
+			    if(p.ReservedDice >= 0) {
+				    ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(p.ReservedDice);
+				    p.ReservedDice = -1;
+			    }else if(p.AutoDice) {
 				    ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(CheckRoute(p.X, p.Y));
 			    }else{
 				    ((GM_ROLLDICE)gameMgr.CurrentMode).setCheat(-1);
@@ -2036,13 +2040,13 @@ public class GM_GAMEBOARD : GameMode
 		}
 
 		/// <summary>
-		/// Items are always taken from the human's slots, but their effect is applied to the player
-		/// at index ply. Traps are placed on the cell the player left.
+		/// The item is taken from slot n of the player at index ply, and its effect is applied to that
+		/// player. Traps are placed on the cell the player left.
 		/// </summary>
 		public bool ItemOnLClick(int ply, int n) {
 		    PlayerInfo p = (PlayerInfo)GI.entryInfo[ply];
 			if(((TOHOPOLY)gameMgr).gi.stat == eGameStatus.WaitCommand) {
-				int it = userPlayer.item[n];
+				int it = p.item[n];
 				switch(it) {
 					case 1: // 陰陽玉
 					case 3: // お神酒
@@ -2403,6 +2407,7 @@ public class GM_GAMEBOARD : GameMode
 				l1.Add(0);
 				l2.Add(0);
 			}
+			l2.Add(0); l2.Add(0);	// l2 is indexed by the distance, 0 to 12
 			for(int i=0;i<4;i++){
 				if(p.item[i] >= 6 && p.item[i] <= 16) { // このお札を持っていたら
 					l1[p.item[i]-6] = 1;
@@ -2413,7 +2418,7 @@ public class GM_GAMEBOARD : GameMode
 				Debug.Log("ComItemUse お札");
 				int x = p.X;
 				int y = p.Y;
-				for(int i=0;i<12;i++){ // その先にある台座と、その先にある空いているTileを調べる
+				for(int i=0;i<l2.Count;i++){ // その先にある台座と、その先にある空いているTileを調べる
 					AreaInfo a = getAreaInfo(x, y);
 					if(a.item != 0) {
 						if(a.Owner == 0 || a.Owner == p.ID) {
@@ -2438,10 +2443,9 @@ public class GM_GAMEBOARD : GameMode
 						Debug.Log("al count error i="+i);
 					}
 					int bl = 0;
-					// The index i+2 reaches past l2 for items 9 and above, so only the lower
-					// charms can ever be chosen here.
-					if((i+2) < l2.Count) {
-						bl = (int)l2[i+2];
+					// Charm i gives a roll of i-4, so its target is the path cell at that distance.
+					if((i-4) < l2.Count) {
+						bl = (int)l2[i-4];
 					}else{
 						Debug.Log("bl count error i="+i);
 					}

@@ -145,6 +145,26 @@ public class SpecialCellTests : GameTest
 		Assert.Contains(H.Texts(), t => t.EndsWith("さらにパワーを使いますか？"));
 	}
 
+	[Fact]
+	public void ComputerUsesItsOwnCharmForTheItemAhead()
+	{
+		StartFreeGame(4, 1, 2, 3);
+		WaitFor(HumanMayRoll, 60f);
+		Human.item[0] = 5;	// the human's feather must stay his
+		PlayerInfo reimu = Entrant(1);
+		reimu.X = 13; reimu.Y = 4;	// on 2: 47, 48, 5, 4, 6, 7, 44, 15, 16, 17, 14, 18 ahead
+		reimu.item[0] = 16;	// the charm for 12
+		((GM_GAMEBOARD)Mode).InstallItem(Area(18).mapx, Area(18).mapy, 1, false);
+		Human.ReservedDice = 3;	// 40 -> 42 -> 43 -> 1
+		H.Click("DiceBtn");
+		WaitFor(() => Mode is GM_YSENODLG);
+		H.Click("Btn_NO");
+		WaitFor(() => G.gi.nowTurn == 2, 30f);
+		Assert.Equal(18, CellOf(reimu));
+		Assert.Equal(0, reimu.item[0]);
+		Assert.Equal(new[] { 5, 0, 0, 0 }, Human.item);
+	}
+
 	// The human lays a trap on 47 with the item in slot 1, then walks from 2 over it.
 	private void TrapAndWalk(int trap, int roll)
 	{
