@@ -294,8 +294,8 @@ public class GM_GAMEBOARD : GameMode
 					break; }
 				case 4:
 					// The human picks the plot to upgrade through a dialog and a cell click. The
-					// computer picks at random among its own plots that are worth less than its
-					// current power.
+					// computer picks at random among its own plots below level 6 that are worth less
+					// than its current power, and pays for it as the human does.
 					if(p.User == 0) {
 						((TOHOPOLY)gameMgr).gi.stat = eGameStatus.MsgSelectArea;
 						OverlapMode(eGAMEMODE.GM_OKDLG,true);
@@ -303,14 +303,16 @@ public class GM_GAMEBOARD : GameMode
 					}else{
 						ArrayList l = new ArrayList();
 						foreach(AreaInfo a in GI.areaInfo) {
-							if(a.NowVelue() < p.MPower && a.Owner == p.ID) {
+							if(a.NowVelue() < p.MPower && a.Owner == p.ID && a.Value < 6) {
 								l.Add((int)a.ID);
 							}
 						}
 						if(l.Count>0) {
 							int n = (int)l[UnityEngine.Random.Range(0,l.Count)];
 							drawEffect(((AreaInfo)GI.areaInfo[n]).mapx,((AreaInfo)GI.areaInfo[n]).mapy, 1);
+							p.MPower -= (short)(((AreaInfo)GI.areaInfo[n]).NowVelue()*p.BuyRate);
 							((AreaInfo)GI.areaInfo[n]).Value += p.BuyPower;
+							if(((AreaInfo)GI.areaInfo[n]).Value>6) ((AreaInfo)GI.areaInfo[n]).Value = 6;
 							evalPlayerAsset(((AreaInfo)GI.areaInfo[n]).Owner);
 							updateScore();
 						}
@@ -2468,9 +2470,9 @@ public class GM_GAMEBOARD : GameMode
 		private void COM_ItemShop(int ply) {
 			int theSlot = -1;
 			PlayerInfo p = (PlayerInfo)GI.entryInfo[ply];
-			// Picks from 0 to 16. Charm 6 (a roll of 2) is swapped for players with more than two
-			// dice, and one-die players never get charms above 7.
-			int item = UnityEngine.Random.Range(0,17);
+			// Picks from 1 to 17, as the shop offers them. Charm 6 (a roll of 2) is swapped for
+			// players with more than two dice, and one-die players never get charms above 10.
+			int item = UnityEngine.Random.Range(1,18);
 			if(p.DiceNum > 2 && item==6) {
 				item = 7;
 			}

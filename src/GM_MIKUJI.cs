@@ -81,10 +81,10 @@ public class GM_MIKUJI : GameMode {
 		return true;
 	}
 	private void Lottery() {
-		// n falls in 0 to 5 for mode 0 and 6 to 11 otherwise; a cheat value of 1 to 6 gives 1 to 6
+		// n falls in 0 to 5 for mode 0 and 6 to 11 otherwise; a cheat value of 1 to 6 gives 0 to 5
 		// plus the offset.
 		int n = Random.Range(0, 6)+MikujiMode;
-		if (_Cheat > 0) n = _Cheat+MikujiMode;
+		if (_Cheat > 0) n = _Cheat-1+MikujiMode;
 		Sprite s;
 		s = getSpr("Moji");
 		s.Info.Cell = n;

@@ -20,10 +20,10 @@ public class PowerTests : GameTest
 		WaitFor(() => Mode is GM_ROLLDICE == false);
 	}
 
-	// A fortune (a spare life, F3) makes the board check everyone's power.
+	// A fortune (a spare life, F4) makes the board check everyone's power.
 	private void DrawLife()
 	{
-		DrawFortune(Human, false, "F3");
+		DrawFortune(Human, false, "F4");
 		WaitFor(() => G.gi.stat != eGameStatus.CheckAllPower);
 	}
 

@@ -55,27 +55,27 @@ public class SpecialCellTests : GameTest
 		PlayerInfo sanae = Entrant(2), aya = Entrant(3);
 
 		sanae.MPower = 3000; Human.MPower = 1000;
-		Assert.Equal("トップの人から100の霊力を受け取った！", Draw(false, "F1"));
+		Assert.Equal("トップの人から100の霊力を受け取った！", Draw(false, "F2"));
 		Assert.Equal(2900, sanae.MPower);
 		Assert.Equal(1100, Human.MPower);
 
 		short left = Human.Left;
-		Draw(false, "F3");
+		Draw(false, "F4");
 		Assert.Equal(left + 1, Human.Left);
 
-		Draw(false, "F5");	// everyone back to the start
+		Draw(false, "F6");	// everyone back to the start
 		for (int i = 0; i < 4; i++) Assert.Equal(Entrant(i).IncomePoint, CellOf(Entrant(i)));
 		WaitFor(() => Mode is GM_YSENODLG);	// on its own start area again: upgrade?
 		H.Click("Btn_NO");
 
 		WaitFor(HumanMayRoll, 60f);
 		aya.MPower = 5; int human = Human.MPower;
-		Draw(true, "F1");	// to the last one
+		Draw(true, "F2");	// to the last one
 		Assert.Equal(105, aya.MPower);
 		Assert.Equal(human - 100, Human.MPower);
 
 		Area(47).Owner = 4; Area(2).Owner = 4;
-		Draw(false, "F4");	// bless an own plot
+		Draw(false, "F5");	// bless an own plot
 		Assert.IsType<GM_OKDLG>(Mode);
 		H.Click("Btn_OK");
 		H.Wait(0.1f);
@@ -86,7 +86,7 @@ public class SpecialCellTests : GameTest
 		Assert.Equal(1, Area(47).Value);
 		Assert.Equal(human - Area(47).Income * 5, Human.MPower);
 
-		Draw(true, "F2");	// a region's disaster, chosen by clicking one of its cells
+		Draw(true, "F3");	// a region's disaster, chosen by clicking one of its cells
 		H.Click("Btn_OK");
 		H.Click("CellOwner002");
 		Assert.Contains(H.Texts(), t => t.EndsWith(G.langMsg[Area(2).Affiliation + 31].Japanese + "でよろしいですか？"));

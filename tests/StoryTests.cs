@@ -81,7 +81,7 @@ public class StoryTests : GameTest
 		ClickThrough();
 		Assert.False(G.Achieve[4]);
 		foreach (PlayerInfo p in G.gi.entryInfo) if (p.User != 0) Broke(p, -10);
-		DrawFortune(StoryHuman, false, "F3");
+		DrawFortune(StoryHuman, false, "F4");
 		WaitFor(() => Mode is GM_ADV && Msg == "これで幻想郷は平和になったわ。", 30f);
 		H.Click("MsgFrame");
 		Assert.IsType<GM_TITLEMENU>(Mode);
