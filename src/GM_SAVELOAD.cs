@@ -189,18 +189,21 @@ public class GM_SAVELOAD : GameMode
         XmlSerializer serializer = new XmlSerializer( typeof( GameInfo ));
 
         FileStream fs = new FileStream( dir, FileMode.Open );
-        XmlReaderSettings settings = new XmlReaderSettings();
-        // DTD processing and external resolution are turned off while reading the save XML.
-        settings.ProhibitDtd = true;
-        settings.XmlResolver = null;
-        XmlReader reader = XmlReader.Create( fs, settings );
-        if( tf ){
-            ((TOHOPOLY)gameMgr).gi = (GameInfo)serializer.Deserialize( reader );
-        }else{
-            gameInfo = (GameInfo)serializer.Deserialize( reader );
+        try{
+            XmlReaderSettings settings = new XmlReaderSettings();
+            // DTD processing and external resolution are turned off while reading the save XML.
+            settings.ProhibitDtd = true;
+            settings.XmlResolver = null;
+            XmlReader reader = XmlReader.Create( fs, settings );
+            if( tf ){
+                ((TOHOPOLY)gameMgr).gi = (GameInfo)serializer.Deserialize( reader );
+            }else{
+                gameInfo = (GameInfo)serializer.Deserialize( reader );
+            }
+        }finally{
+            // The stream is closed also when the file can't be read.
+            fs.Close();
         }
-        // The stream is closed only on success; a deserialize exception leaves it open.
-        fs.Close();
 
         // hashtableに変換
         if( tf ){
@@ -228,8 +231,11 @@ public class GM_SAVELOAD : GameMode
         XmlSerializer serializer = new XmlSerializer( typeof(GameInfo) );
         // FileMode.Create replaces any existing file for this slot.
         FileStream fs = new FileStream( dir, FileMode.Create );
-        serializer.Serialize( fs, ((TOHOPOLY)gameMgr).gi );
-        fs.Close();
+        try{
+            serializer.Serialize( fs, ((TOHOPOLY)gameMgr).gi );
+        }finally{
+            fs.Close();
+        }
 
         // チャプターの画像をコピー
         File.Copy( Application.dataPath + "/TohoSave/temp.png", Application.dataPath + "/TohoSave/Thumb" + saveNum.ToString("D2") + ".png", true );

@@ -29,11 +29,14 @@ public class SaveLoadManager {
 		string filename = Application.dataPath + SaveDataPreFix + n + SaveDataPostFix;
 		XmlSerializer serializer = new XmlSerializer(typeof(GameInfo));
 		FileStream   l_FileStream = new FileStream(filename, FileMode.Open);
-		XmlReaderSettings l_Settings = new XmlReaderSettings();
-		l_Settings.XmlResolver = null;
-		XmlReader l_Reader = XmlReader.Create(l_FileStream, l_Settings);
-        gameInfo = (GameInfo)serializer.Deserialize(l_Reader);
-        l_FileStream.Close();
+		try {
+			XmlReaderSettings l_Settings = new XmlReaderSettings();
+			l_Settings.XmlResolver = null;
+			XmlReader l_Reader = XmlReader.Create(l_FileStream, l_Settings);
+			gameInfo = (GameInfo)serializer.Deserialize(l_Reader);
+		} finally {
+			l_FileStream.Close();
+		}
 	}
 
 	public void SaveData(int n) {
@@ -41,8 +44,11 @@ public class SaveLoadManager {
 
 		XmlSerializer serializer = new XmlSerializer(typeof(GameInfo));
 		FileStream   l_FileStream=new FileStream(filename, FileMode.Create);
-        serializer.Serialize(l_FileStream,gameInfo);
-        l_FileStream.Close();
+		try {
+			serializer.Serialize(l_FileStream,gameInfo);
+		} finally {
+			l_FileStream.Close();
+		}
 	}
 	
 	/// <summary>

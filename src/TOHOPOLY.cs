@@ -205,12 +205,17 @@ public class TOHOPOLY : GameManager
         string fname_sys = Application.dataPath + "/Sys/" + "System.dat";
 
         FileStream fs = new FileStream(fname_sys, FileMode.Open);
+        try
+        {
+            BinaryFormatter dc = new BinaryFormatter();
+            dc.Binder = new IgnoreVersionBinder();
 
-        BinaryFormatter dc = new BinaryFormatter();
-        dc.Binder = new IgnoreVersionBinder();
-
-        this.sysInfo = (SysInfo)dc.Deserialize(fs);
-        fs.Close();
+            this.sysInfo = (SysInfo)dc.Deserialize(fs);
+        }
+        finally
+        {
+            fs.Close();
+        }
 
         this.waitTime = this.sysInfo.floatVar[0];
 
@@ -224,10 +229,16 @@ public class TOHOPOLY : GameManager
         this.Achieve.CopyTo(this.sysInfo.Achievement, 0);
 
         FileStream fs = new FileStream(fname_sys, FileMode.Create);
-        BinaryFormatter sz = new BinaryFormatter();
+        try
+        {
+            BinaryFormatter sz = new BinaryFormatter();
 
-        sz.Serialize(fs, this.sysInfo);
-        fs.Close();
+            sz.Serialize(fs, this.sysInfo);
+        }
+        finally
+        {
+            fs.Close();
+        }
     }
 
     public void LoadGameInfo()
